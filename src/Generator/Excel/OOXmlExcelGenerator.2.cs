@@ -1,0 +1,304 @@
+namespace OOXMLGenerator.Generator.Excel
+{
+    using System;
+    using DocumentFormat.OpenXml;
+    using DocumentFormat.OpenXml.Drawing;
+    using DocumentFormat.OpenXml.Drawing.Spreadsheet;
+    using DocumentFormat.OpenXml.Packaging;
+    using DocumentFormat.OpenXml.Spreadsheet;
+    using OOXMLGenerator.DataStructure;
+    using System.Drawing;
+    using System.IO;
+    using System.Dynamic;
+    using System.Text.RegularExpressions;
+    internal partial class OOXmlExcelGenerator
+    {
+        // Methods
+        private void GenerateWorksheetPart1Content(WorksheetPart worksheetPart1)
+        {
+            // Builds the worksheet part for an empty default sheet. The children are appended in
+            // the order the SpreadsheetML schema requires (dimension, views, format properties,
+            // columns, data, merges, phonetic, margins, header/footer); reordering them can make
+            // the sheet fail validation.
+            DocumentFormat.OpenXml.OpenXmlElement[] objArray;
+            Worksheet worksheet1 = new Worksheet();
+            worksheet1.AddNamespaceDeclaration("r", "http://schemas.openxmlformats.org/officeDocument/2006/relationships");
+            SheetDimension dimension1 = new SheetDimension();
+            // An empty sheet reports only A1 as its used range.
+            dimension1.Reference = "A1";
+            SheetViews views1 = new SheetViews();
+            SheetView view1 = new SheetView();
+            view1.TabSelected = true;
+            view1.WorkbookViewId = 0;
+            views1.Append(new OpenXmlElement[] { view1 });
+            MergeCells cells1 = new MergeCells();
+            // Zero merges; the merge list is still written, so Count must stay in step with it if
+            // merges are added.
+            cells1.Count = 0;
+            Columns columns1 = new Columns();
+            SheetFormatProperties properties1 = new SheetFormatProperties();
+            // Default row height in points.
+            properties1.DefaultRowHeight = (double)12.75;
+            SheetData data1 = new SheetData();
+            PhoneticProperties properties2 = new PhoneticProperties();
+            properties2.FontId = 0;
+            properties2.Type = PhoneticValues.NoConversion;
+            PageMargins margins1 = new PageMargins();
+            // Margins are in inches: 0.75 left and right, 1 top and bottom, and 0.5 for the header
+            // and footer.
+            margins1.Left = 0.75;
+            margins1.Right = 0.75;
+            margins1.Top = 1;
+            margins1.Bottom = 1;
+            margins1.Header = 0.5;
+            margins1.Footer = 0.5;
+            HeaderFooter footer1 = new HeaderFooter();
+            footer1.AlignWithMargins = false;
+            Worksheet sheet1 = worksheet1;
+            objArray = new OpenXmlElement[] { dimension1 };
+            sheet1.Append(objArray);
+            Worksheet sheet2 = worksheet1;
+            objArray = new OpenXmlElement[] { views1 };
+            sheet2.Append(objArray);
+            Worksheet sheet3 = worksheet1;
+            objArray = new OpenXmlElement[] { properties1 };
+            sheet3.Append(objArray);
+            Worksheet sheet4 = worksheet1;
+            objArray = new OpenXmlElement[] { columns1 };
+            sheet4.Append(objArray);
+            Worksheet sheet5 = worksheet1;
+            objArray = new OpenXmlElement[] { data1 };
+            sheet5.Append(objArray);
+            Worksheet sheet6 = worksheet1;
+            objArray = new OpenXmlElement[] { cells1 };
+            sheet6.Append(objArray);
+            Worksheet sheet7 = worksheet1;
+            objArray = new OpenXmlElement[] { properties2 };
+            sheet7.Append(objArray);
+            Worksheet sheet8 = worksheet1;
+            objArray = new OpenXmlElement[] { margins1 };
+            sheet8.Append(objArray);
+            Worksheet sheet9 = worksheet1;
+            objArray = new OpenXmlElement[] { footer1 };
+            sheet9.Append(objArray);
+            // Attach the tree only after it is complete, so the part is given one finished
+            // worksheet.
+            worksheetPart1.Worksheet = worksheet1;
+        }
+
+        private void SetPackageProperties(OpenXmlPackage document)
+        {
+            document.PackageProperties.Creator = "";
+            document.PackageProperties.Created = DateTime.Now;
+            // Modified takes the same timestamp as Created, so a new file reports no edit since
+            // creation.
+            document.PackageProperties.Modified = document.PackageProperties.Created;
+            document.PackageProperties.LastModifiedBy = "";
+        }
+
+
+
+        /// <summary>
+        /// Anchors a picture between cell1 and cell2. The c/r strings are offsets inside those
+        /// cells, and picid is the next drawing id, advanced once per picture so that ids stay
+        /// unique across calls.
+        /// </summary>
+        private void InsertImage(WorksheetPart worksheetPart, string cell1, string cell2, string cell1c, string cell1r, string cell2c, string cell2r, string imageData, ref uint picid, string name, string description)
+        {
+            DrawingsPart imagePart = null;
+            // Reuses the sheet's first drawings part, so all pictures on a sheet share one
+            // drawing.
+            foreach (var part in worksheetPart.GetPartsOfType<DrawingsPart>())
+            {
+                if (part != null)
+                {
+                    imagePart = part;
+                    break;
+                }
+
+            }
+            // The first picture on a sheet creates the drawing element and its part under the
+            // fixed relationship id rId1. Another part already using rId1 on this worksheet would
+            // clash.
+            if (imagePart == null)
+            {
+                Drawing drawing = new Drawing()
+
+                {
+                    Id = "rId1",
+                };
+                // The drawing element is appended after every existing child, including the
+                // header/footer, which fits the schema order only while nothing later in that
+                // order is present.
+                worksheetPart.Worksheet.Append(new OpenXmlElement[] { drawing });
+                imagePart = worksheetPart.AddNewPart<DrawingsPart>("rId1");
+
+                WorksheetDrawing worksheetDrawing1 = new WorksheetDrawing();
+                worksheetDrawing1.AddNamespaceDeclaration("xdr", "http://schemas.openxmlformats.org/drawingml/2006/spreadsheetDrawing");
+                worksheetDrawing1.AddNamespaceDeclaration("a", "http://schemas.openxmlformats.org/drawingml/2006/main");
+                imagePart.WorksheetDrawing = worksheetDrawing1;
+            }
+            // Generate a random string id
+            string id = "G" + Guid.NewGuid().ToString();
+            // The anchor's blip embeds this same id, so the image part added next must be
+            // registered under it.
+            GenerateDrawingsPart1Content(imagePart, cell1, cell2, cell1c, cell1r, cell2c, cell2r, id, ref picid, name, description);
+            // The content type is always JPEG, whatever the format of the decoded bytes.
+            var imagepart = imagePart.AddNewPart<ImagePart>("image/jpeg", id);
+            GenerateImagePart1Content(imagepart, imageData);
+        }
+       
+        /// <summary>
+        /// The function will convert the ColumnLetter format to number
+        /// </summary>
+        /// <param name="columnLetter">AS</param>
+        /// <returns>45</returns>
+        private string ConvertColumnLetterToNumber(string columnLetter)
+        {
+            int value = 0;
+            int length = 0;
+            length = columnLetter.Length;
+            char[] arrChars = columnLetter.ToCharArray();
+            for (int i = 0; i < length; i++)
+            {
+                // Reads the letters as base-26 digits, with 'A' (char 65) counting as 1: "AS"
+                // gives 1*26 + 19 = 45. Lower-case letters or other characters are not mapped and
+                // give wrong values.
+                value = (value * 26) + Convert.ToInt32(arrChars[i]) - 64;
+            }
+            return value.ToString();
+        }
+
+
+        /// <summary>
+        /// Appends one two-cell anchor holding the picture to the sheet's drawing. With EditAs
+        /// OneCell, the picture moves with its top-left cell but is not resized with the cells.
+        /// </summary>
+        private void GenerateDrawingsPart1Content(DrawingsPart drawingsPart1, string cell1, string cell2, string cell1c, string cell1r, string cell2c, string cell2r, string id, ref uint picid, string name, string description)
+        {
+            OpenXmlElement[] objArray;
+            WorksheetDrawing worksheetDrawing1 = drawingsPart1.WorksheetDrawing;
+
+            TwoCellAnchor twoCellAnchor = new TwoCellAnchor() { EditAs = EditAsValues.OneCell };
+            // Split the Column and row
+            Regex regex = new Regex(@"^(?<col>\D+)(?<row>\d+)");
+            Match match = regex.Match(cell1);
+            // Row digits are copied unchanged. Anchor markers count from zero, so "A5" points at
+            // the row below row 5.
+            string row = match.Result("$2");
+            string col = match.Result("$1");
+
+            match = regex.Match(cell2);
+            string row2 = match.Result("$2");
+            string col2 = match.Result("$1");
+
+            DocumentFormat.OpenXml.Drawing.Spreadsheet.FromMarker fromMarker1 = new DocumentFormat.OpenXml.Drawing.Spreadsheet.FromMarker();
+            ColumnId columnId1 = new ColumnId();
+            // The 1-based column number is used as a 0-based marker index, so column A lands on B.
+            columnId1.Text = ConvertColumnLetterToNumber(col);
+            ColumnOffset columnOffset1 = new ColumnOffset();
+            columnOffset1.Text = cell1c;
+            RowId rowId1 = new RowId();
+            rowId1.Text = row;
+            RowOffset rowOffset1 = new RowOffset();
+            rowOffset1.Text = cell1r;
+            fromMarker1.Append(new OpenXmlElement[] { columnId1 });
+            fromMarker1.Append(new OpenXmlElement[] { columnOffset1 });
+            fromMarker1.Append(new OpenXmlElement[] { rowId1 });
+            fromMarker1.Append(new OpenXmlElement[] { rowOffset1 });
+
+            DocumentFormat.OpenXml.Drawing.Spreadsheet.ToMarker toMarker1 = new DocumentFormat.OpenXml.Drawing.Spreadsheet.ToMarker();
+            ColumnId columnId2 = new ColumnId();
+            columnId2.Text = ConvertColumnLetterToNumber(col2);
+            ColumnOffset columnOffset2 = new ColumnOffset();
+            columnOffset2.Text = cell2c;
+            RowId rowId2 = new RowId();
+            rowId2.Text = row2;
+            RowOffset rowOffset2 = new RowOffset();
+            rowOffset2.Text = cell2r;
+            toMarker1.Append(new OpenXmlElement[] { columnId2 });
+            toMarker1.Append(new OpenXmlElement[] { columnOffset2 });
+            toMarker1.Append(new OpenXmlElement[] { rowId2 });
+            toMarker1.Append(new OpenXmlElement[] { rowOffset2 });
+
+            DocumentFormat.OpenXml.Drawing.Spreadsheet.Picture picture1 = new DocumentFormat.OpenXml.Drawing.Spreadsheet.Picture();
+
+            DocumentFormat.OpenXml.Drawing.Spreadsheet.NonVisualPictureProperties nonVisualPictureProperties1 = new DocumentFormat.OpenXml.Drawing.Spreadsheet.NonVisualPictureProperties();
+            DocumentFormat.OpenXml.Drawing.Spreadsheet.NonVisualDrawingProperties nonVisualDrawingProperties1 = new DocumentFormat.OpenXml.Drawing.Spreadsheet.NonVisualDrawingProperties() { Id = picid, Name = name, Description = description };
+            // Advances the caller's counter, so the next picture takes the next id. This is a uint
+            // and would wrap after its maximum.
+            picid++; // Unsigned Int
+
+            DocumentFormat.OpenXml.Drawing.Spreadsheet.NonVisualPictureDrawingProperties nonVisualPictureDrawingProperties1 = new DocumentFormat.OpenXml.Drawing.Spreadsheet.NonVisualPictureDrawingProperties();
+            DocumentFormat.OpenXml.Drawing.PictureLocks pictureLocks1 = new DocumentFormat.OpenXml.Drawing.PictureLocks() { NoChangeAspect = true, NoChangeArrowheads = true };
+            nonVisualPictureDrawingProperties1.Append(new OpenXmlElement[] { pictureLocks1 });
+
+            nonVisualPictureProperties1.Append(new OpenXmlElement[] { nonVisualDrawingProperties1 });
+            nonVisualPictureProperties1.Append(new OpenXmlElement[] { nonVisualPictureDrawingProperties1 });
+
+            DocumentFormat.OpenXml.Drawing.Spreadsheet.BlipFill blipFill1 = new DocumentFormat.OpenXml.Drawing.Spreadsheet.BlipFill();
+            Blip blip1 = new Blip() { Embed = id, CompressionState = BlipCompressionValues.Print };
+            blip1.AddNamespaceDeclaration("r", "http://schemas.openxmlformats.org/officeDocument/2006/relationships");
+            SourceRectangle sourceRectangle1 = new SourceRectangle();
+            Stretch stretch1 = new Stretch();
+            FillRectangle fillRectangle1 = new FillRectangle();
+            stretch1.Append(new OpenXmlElement[] { fillRectangle1 });
+
+            blipFill1.Append(new OpenXmlElement[] { blip1 });
+            blipFill1.Append(new OpenXmlElement[] { sourceRectangle1 });
+            blipFill1.Append(new OpenXmlElement[] { stretch1 });
+
+            DocumentFormat.OpenXml.Drawing.Spreadsheet.ShapeProperties shapeProperties1 = new DocumentFormat.OpenXml.Drawing.Spreadsheet.ShapeProperties() { BlackWhiteMode = BlackWhiteModeValues.Auto };
+
+            DocumentFormat.OpenXml.Drawing.Transform2D transform2D = new DocumentFormat.OpenXml.Drawing.Transform2D();
+            DocumentFormat.OpenXml.Drawing.Offset offset1 = new DocumentFormat.OpenXml.Drawing.Offset() { X = 0L, Y = 0L };
+            // Fixed extents in EMUs (914400 per inch). For a two-cell anchor, the markers decide
+            // where the picture appears.
+            DocumentFormat.OpenXml.Drawing.Extents extents1 = new DocumentFormat.OpenXml.Drawing.Extents() { Cx = 7620000L, Cy = 10163175L };
+
+            transform2D.Append(new OpenXmlElement[] { offset1 });
+            transform2D.Append(new OpenXmlElement[] { extents1 });
+
+            PresetGeometry presetGeometry1 = new PresetGeometry() { Preset = ShapeTypeValues.Rectangle };
+            AdjustValueList adjustValueList1 = new AdjustValueList();
+
+            presetGeometry1.Append(new OpenXmlElement[] { adjustValueList1 });
+            NoFill noFill1 = new NoFill();
+
+            shapeProperties1.Append(new OpenXmlElement[] { transform2D });
+            shapeProperties1.Append(new OpenXmlElement[] { presetGeometry1 });
+            shapeProperties1.Append(new OpenXmlElement[] { noFill1 });
+
+            picture1.Append(new OpenXmlElement[] { nonVisualPictureProperties1 });
+            picture1.Append(new OpenXmlElement[] { blipFill1 });
+            picture1.Append(new OpenXmlElement[] { shapeProperties1 });
+
+            ClientData clientData1 = new ClientData();
+
+            twoCellAnchor.Append(new OpenXmlElement[] { fromMarker1 });
+            twoCellAnchor.Append(new OpenXmlElement[] { toMarker1 });
+            twoCellAnchor.Append(new OpenXmlElement[] { picture1 });
+            twoCellAnchor.Append(new OpenXmlElement[] { clientData1 });
+
+            worksheetDrawing1.Append(new OpenXmlElement[] { twoCellAnchor });
+        }
+
+        private void GenerateImagePart1Content(ImagePart imagePart1, string imageData)
+        {
+            // imageData must be base64; invalid text throws FormatException before any data is fed
+            // to the part.
+            System.IO.Stream data = GetBinaryDataStream(imageData);
+            imagePart1.FeedData(data);
+            // Not closed if FeedData throws.
+            data.Close();
+        }
+
+
+
+        private Stream GetBinaryDataStream(string base64String)
+        {
+            return new MemoryStream(Convert.FromBase64String(base64String));
+        }
+
+    }
+}

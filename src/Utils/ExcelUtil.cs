@@ -1,0 +1,83 @@
+using OOXMLGenerator.Generator.Excel;
+
+namespace OOXMLGenerator.Utils
+{
+    /// <summary>
+    /// Helpers for spreadsheet column letters and the preset cell formats.
+    /// </summary>
+    class ExcelUtil
+    {
+        /// <summary>
+        /// Splits columnNo into groups of 27: columnNo / 27 gives the first letter and columnNo %
+        /// 27 the second. 3 gives "C", and 28 gives "AA", since 28 / 27 = 1 and 28 % 27 = 1.
+        /// </summary>
+        internal static string GetColumnLetter(int columnNo)
+        {
+            string firstALetter = string.Empty;
+            string secondLetter = string.Empty;
+
+            int firstA = columnNo / 27;
+            int col = columnNo % 27;
+
+            // The first letter is capped at "I", and past group 9 position 22 the second letter is
+            // held at "V", so results never go beyond "IV".
+            if (firstA > 0 && firstA <= 9)
+                firstALetter = ((char)(65 + firstA - 1)).ToString();
+            else if (firstA > 9)
+                firstALetter = "I";
+
+            if (col == 0)
+                secondLetter = "A";
+            else if (firstA < 9 || ((firstA == 9) && (col < 23)))
+                secondLetter = ((char)(65 + col - 1)).ToString();
+            else
+                secondLetter = "V";
+
+            return (firstALetter + secondLetter).Trim();
+        }
+
+        /// <summary>
+        /// Preset for the logo cell: 16 pt black right-aligned text in a row 49.5 pt high with the
+        /// column 10.71 characters wide.
+        /// </summary>
+        internal static ExcelFormat FormatCompanyLogo()
+        {
+            return new ExcelFormat()
+            {
+                ApplyFont = true,
+                Font = "Corbel",
+                FontColor = "FF000000",
+                FontSize = 16,
+                ApplyAlignment = true,
+                AlignmentWrapText = true,
+                HorizAlignment = DocumentFormat.OpenXml.Spreadsheet.HorizontalAlignmentValues.Right,
+                ApplyRowHeight = true,
+                RowHeight = 49.50,
+                ApplyColumnWidth = true,
+                ColumnWidth = 10.71
+            };
+        }
+
+        /// <summary>
+        /// Preset for header attribute cells: bold blue text on a light cyan fill in a row 20.75 pt
+        /// high. The column width is left unchanged.
+        /// </summary>
+        internal static ExcelFormat FormatHeaderAttributes()
+        {
+            return new ExcelFormat()
+            {
+                ApplyFont = true,
+                Font = "Britannic Bold",
+                FontColor = "FF0265CB",
+                FontSize = 11,
+                ApplyBackground = true,
+                BackgroundColor = "FFCCFFFF",
+                ApplyAlignment = true,
+                AlignmentWrapText = true,
+                HorizAlignment = DocumentFormat.OpenXml.Spreadsheet.HorizontalAlignmentValues.Right,
+                ApplyRowHeight = true,
+                RowHeight = 20.75
+            };
+        }
+    }
+}
