@@ -8,7 +8,7 @@ using Aras.IOM;
 
 using OOXMLGenerator.Generator.Excel;
 using OOXMLGenerator.DataStructure;
-using OOXMLGenerator.DataStructure.PartDataSet;
+using static OOXMLGenerator.DataStructure.PartDataSet;
 using OOXMLGenerator.Enums;
 using OOXMLGenerator.Utils;
 using OOXMLGenerator.Properties;

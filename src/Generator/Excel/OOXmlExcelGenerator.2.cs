@@ -86,6 +86,46 @@ namespace OOXMLGenerator.Generator.Excel
             worksheetPart1.Worksheet = worksheet1;
         }
 
+        private void CreateParts(SpreadsheetDocument document)
+        {
+            // One workbook holding the sheet "Sheet1", whose id points at the worksheet part that
+            // GenerateWorksheetPart1Content fills, and a styles part with the defaults at index 0
+            // that the Insert*Item methods scan and extend.
+            WorkbookPart workbookPart1 = document.AddWorkbookPart();
+            Workbook workbook1 = new Workbook();
+            workbook1.AddNamespaceDeclaration("r", "http://schemas.openxmlformats.org/officeDocument/2006/relationships");
+            Sheets sheets1 = new Sheets();
+            sheets1.Append(new OpenXmlElement[] { new Sheet() { Name = "Sheet1", SheetId = (UInt32Value)1U, Id = "rId1" } });
+            workbook1.Append(new OpenXmlElement[] { sheets1 });
+            workbookPart1.Workbook = workbook1;
+
+            WorksheetPart worksheetPart1 = workbookPart1.AddNewPart<WorksheetPart>("rId1");
+            GenerateWorksheetPart1Content(worksheetPart1);
+
+            WorkbookStylesPart workbookStylesPart1 = workbookPart1.AddNewPart<WorkbookStylesPart>("rId2");
+            Stylesheet stylesheet1 = new Stylesheet();
+            // Every list carries its Count, since the Insert*Item methods raise it by hand.
+            DocumentFormat.OpenXml.Spreadsheet.Fonts fonts1 = new DocumentFormat.OpenXml.Spreadsheet.Fonts() { Count = (UInt32Value)1U };
+            DocumentFormat.OpenXml.Spreadsheet.Font font1 = new DocumentFormat.OpenXml.Spreadsheet.Font();
+            font1.Append(new OpenXmlElement[] { new FontSize() { Val = 10D } });
+            font1.Append(new OpenXmlElement[] { new DocumentFormat.OpenXml.Spreadsheet.Color() { Rgb = "FF000000" } });
+            font1.Append(new OpenXmlElement[] { new FontName() { Val = "Arial" } });
+            fonts1.Append(new OpenXmlElement[] { font1 });
+            Fills fills1 = new Fills() { Count = (UInt32Value)2U };
+            fills1.Append(new OpenXmlElement[] { new DocumentFormat.OpenXml.Spreadsheet.Fill(new DocumentFormat.OpenXml.Spreadsheet.PatternFill() { PatternType = PatternValues.None }) });
+            fills1.Append(new OpenXmlElement[] { new DocumentFormat.OpenXml.Spreadsheet.Fill(new DocumentFormat.OpenXml.Spreadsheet.PatternFill() { PatternType = PatternValues.Gray125 }) });
+            Borders borders1 = new Borders() { Count = (UInt32Value)1U };
+            borders1.Append(new OpenXmlElement[] { new Border(new DocumentFormat.OpenXml.Spreadsheet.LeftBorder(), new DocumentFormat.OpenXml.Spreadsheet.RightBorder(), new DocumentFormat.OpenXml.Spreadsheet.TopBorder(), new DocumentFormat.OpenXml.Spreadsheet.BottomBorder(), new DiagonalBorder()) });
+            CellStyleFormats cellStyleFormats1 = new CellStyleFormats() { Count = (UInt32Value)1U };
+            cellStyleFormats1.Append(new OpenXmlElement[] { new CellFormat() { NumberFormatId = (UInt32Value)0U, FontId = (UInt32Value)0U, FillId = (UInt32Value)0U, BorderId = (UInt32Value)0U } });
+            CellFormats cellFormats1 = new CellFormats() { Count = (UInt32Value)1U };
+            cellFormats1.Append(new OpenXmlElement[] { new CellFormat() { NumberFormatId = (UInt32Value)0U, FontId = (UInt32Value)0U, FillId = (UInt32Value)0U, BorderId = (UInt32Value)0U, FormatId = (UInt32Value)0U } });
+            CellStyles cellStyles1 = new CellStyles() { Count = (UInt32Value)1U };
+            cellStyles1.Append(new OpenXmlElement[] { new CellStyle() { Name = "Normal", FormatId = (UInt32Value)0U, BuiltinId = (UInt32Value)0U } });
+            stylesheet1.Append(new OpenXmlElement[] { fonts1, fills1, borders1, cellStyleFormats1, cellFormats1, cellStyles1 });
+            workbookStylesPart1.Stylesheet = stylesheet1;
+        }
+
         private void SetPackageProperties(OpenXmlPackage document)
         {
             document.PackageProperties.Creator = "";
