@@ -189,7 +189,8 @@ namespace OOXMLGenerator.Generator.Excel
                         FormatId = 0,
                         ApplyNumberFormat = applyNumberFormat,
                         ApplyFont = format.ApplyFont,
-                        ApplyFill = format.ApplyBackground
+                        ApplyFill = format.ApplyBackground,
+                        ApplyAlignment = format.ApplyAlignment
                     };
 
                     if (format.ApplyAlignment)
