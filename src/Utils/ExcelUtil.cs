@@ -8,19 +8,19 @@ namespace OOXMLGenerator.Utils
     class ExcelUtil
     {
         /// <summary>
-        /// Splits columnNo into groups of 27: columnNo / 27 gives the first letter and columnNo %
-        /// 27 the second. 3 gives "C", and 28 gives "AA", since 28 / 27 = 1 and 28 % 27 = 1.
+        /// Splits columnNo - 1 into groups of 26: the group gives the first letter and the place
+        /// in it the second. 3 gives "C", 27 gives "AA" and 28 gives "AB".
         /// </summary>
         internal static string GetColumnLetter(int columnNo)
         {
             string firstALetter = string.Empty;
             string secondLetter = string.Empty;
 
-            int firstA = columnNo / 27;
-            int col = columnNo % 27;
+            int firstA = (columnNo - 1) / 26;
+            int col = (columnNo - 1) % 26 + 1;
 
             // The first letter is capped at "I", and past group 9 position 22 the second letter is
-            // held at "V", so results never go beyond "IV".
+            // held at "V", so results never go beyond "IV", column 256.
             if (firstA > 0 && firstA <= 9)
                 firstALetter = ((char)(65 + firstA - 1)).ToString();
             else if (firstA > 9)
