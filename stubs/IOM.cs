@@ -2,6 +2,7 @@
 // It is not the server: Innovator loads an AML file that stands in for the server's database,
 // and Item.apply() runs against it the "get" queries that OOXMLGenerator's IOMUtil builds.
 // Only the members that IOMUtil calls are here.
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
@@ -129,9 +130,17 @@ namespace Aras.IOM
             this.error = error;
         }
 
+        /// <summary>
+        /// The first item; an error item or an empty list throws, with the error when it has one.
+        /// </summary>
         private XmlElement node
         {
-            get { return nodes[0]; }
+            get
+            {
+                if (nodes.Count == 0)
+                    throw new InvalidOperationException(error ?? "The item holds no items.");
+                return nodes[0];
+            }
         }
 
         public Item apply()
