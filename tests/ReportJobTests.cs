@@ -81,6 +81,10 @@ namespace OOXMLGenerator.Tests
             {
                 DrawingsPart drawing = report.Sheet().DrawingsPart;
                 Assert.Single(drawing.WorksheetDrawing.Descendants<DocumentFormat.OpenXml.Drawing.Spreadsheet.Picture>());
+                // Anchored from E1 to H9; markers count columns and rows from zero.
+                var anchor = drawing.WorksheetDrawing.Descendants<DocumentFormat.OpenXml.Drawing.Spreadsheet.TwoCellAnchor>().Single();
+                Assert.Equal(new[] { "4", "0", "7", "8" }, new[] { anchor.FromMarker.ColumnId.Text, anchor.FromMarker.RowId.Text,
+                    anchor.ToMarker.ColumnId.Text, anchor.ToMarker.RowId.Text });
                 Assert.Equal(png.ToArray(), ReadAll(drawing.ImageParts.Single().GetStream()));
             }
             using (var report = ReportFixture.Generate("P1"))

@@ -223,19 +223,18 @@ namespace OOXMLGenerator.Generator.Excel
             // Split the Column and row
             Regex regex = new Regex(@"^(?<col>\D+)(?<row>\d+)");
             Match match = regex.Match(cell1);
-            // Row digits are copied unchanged. Anchor markers count from zero, so "A5" points at
-            // the row below row 5.
-            string row = match.Result("$2");
+            // Anchor markers count from zero, so row 5 is marker row 4 and column A is marker
+            // column 0.
+            string row = (int.Parse(match.Result("$2")) - 1).ToString();
             string col = match.Result("$1");
 
             match = regex.Match(cell2);
-            string row2 = match.Result("$2");
+            string row2 = (int.Parse(match.Result("$2")) - 1).ToString();
             string col2 = match.Result("$1");
 
             DocumentFormat.OpenXml.Drawing.Spreadsheet.FromMarker fromMarker1 = new DocumentFormat.OpenXml.Drawing.Spreadsheet.FromMarker();
             ColumnId columnId1 = new ColumnId();
-            // The 1-based column number is used as a 0-based marker index, so column A lands on B.
-            columnId1.Text = ConvertColumnLetterToNumber(col);
+            columnId1.Text = (int.Parse(ConvertColumnLetterToNumber(col)) - 1).ToString();
             ColumnOffset columnOffset1 = new ColumnOffset();
             columnOffset1.Text = cell1c;
             RowId rowId1 = new RowId();
@@ -249,7 +248,7 @@ namespace OOXMLGenerator.Generator.Excel
 
             DocumentFormat.OpenXml.Drawing.Spreadsheet.ToMarker toMarker1 = new DocumentFormat.OpenXml.Drawing.Spreadsheet.ToMarker();
             ColumnId columnId2 = new ColumnId();
-            columnId2.Text = ConvertColumnLetterToNumber(col2);
+            columnId2.Text = (int.Parse(ConvertColumnLetterToNumber(col2)) - 1).ToString();
             ColumnOffset columnOffset2 = new ColumnOffset();
             columnOffset2.Text = cell2c;
             RowId rowId2 = new RowId();
