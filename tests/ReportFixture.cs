@@ -35,7 +35,7 @@ namespace OOXMLGenerator.Tests
   <Item type='Part BOM' id='B3'><source_id>P3</source_id><related_id>GONE</related_id><sort_order>5</sort_order></Item>
   <Item type='SPDoc' id='D1'><keyed_name>DOC-1 Drawing</keyed_name></Item>
   <Item type='Part SPDoc' id='S1'><source_id>P1</source_id><related_id>D1</related_id><sort_order>1</sort_order><major_rev>C</major_rev></Item>
-  <Item type='Simple ECO' id='E1'><description>Stronger screws</description><state>Released</state><release_date>2026-06-15T00:00:00</release_date></Item>
+  <Item type='Simple ECO' id='E1'><description>Stronger screws</description><state>Released</state><release_date>2026-06-15T12:00:00</release_date></Item>
   <Item type='Simple ECO' id='E2'><description>New casting</description><state>In Review</state></Item>
   <Item type='Affected Item' id='A1'><affected_id>P0</affected_id><new_item_id>P1</new_item_id></Item>
   <Item type='Affected Item' id='A2'><affected_id>P2</affected_id><new_item_id>P2</new_item_id></Item>

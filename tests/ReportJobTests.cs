@@ -3,8 +3,10 @@ using System.Collections.Generic;
 using System.Data;
 using System.Drawing;
 using System.Drawing.Imaging;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using DocumentFormat.OpenXml.Packaging;
 using OOXMLGenerator.DataStructure;
 using OOXMLGenerator.Enums;
@@ -37,8 +39,20 @@ namespace OOXMLGenerator.Tests
                 Assert.Equal(new[] { "1", "DOC-1 Drawing", "C" }, new[] { "A16", "B16", "H16" }.Select(report.Text));
                 // Only E1 made a revision of this part; it shows the new revision, B.
                 Assert.Equal(new[] { "B", "Stronger screws", "Released" }, new[] { "A19", "B19", "G19" }.Select(report.Text));
-                Assert.Equal(new DateTime(2026, 6, 15).ToOADate().ToString(), report.Text("H19"));
+                Assert.Equal("46188.5", report.Text("H19"));
                 Assert.Equal(19, report.RowCount());
+            }
+            // A comma-decimal culture changes neither the quantity read nor the values written.
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                using (var report = ReportFixture.Generate("P1"))
+                    Assert.Equal(new[] { "2.5", "46188.5" }, new[] { "I13", "H19" }.Select(report.Text));
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
             }
         }
 

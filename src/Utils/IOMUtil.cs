@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Globalization;
 using Aras.IOM;
 using OOXMLGenerator.DataStructure;
 using OOXMLGenerator.Enums;
@@ -196,7 +197,7 @@ namespace OOXMLGenerator.Utils
                             dataRow.major_rev = partItem.getProperty(PartBOM.major_rev.ToString());
                         }
 
-                        if (double.TryParse(bomItem.getProperty(PartBOM.quantity.ToString()), out double quantity))
+                        if (double.TryParse(bomItem.getProperty(PartBOM.quantity.ToString()), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double quantity))
                             dataRow.quantity = quantity;
 
                         bomTable.AddPartBOMRow(dataRow);

@@ -3,6 +3,7 @@ using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml.Spreadsheet;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.IO.Packaging;
 using System.Linq;
@@ -92,7 +93,7 @@ namespace OOXMLGenerator.Generator.Excel
             var cell = InsertCellInWorksheet(ws, es);
             // Dates are stored as OLE Automation serial numbers with no data type. The number
             // format in the style is what makes the value display as a date.
-            cell.CellValue = new CellValue(es.Date.ToOADate().ToString());
+            cell.CellValue = new CellValue(es.Date.ToOADate().ToString(CultureInfo.InvariantCulture));
             cell.StyleIndex = InsertFormatItem(ws, stylesheet, es.Format, true, es.NumberFormatId);
         }
         private void XLInsertNumberIntoCell(Worksheet ws, Stylesheet stylesheet, ExcelIntNumber es)
@@ -106,7 +107,7 @@ namespace OOXMLGenerator.Generator.Excel
         private void XLInsertNumberIntoCell(Worksheet ws, Stylesheet stylesheet, ExcelRealNumber es)
         {
             var cell = InsertCellInWorksheet(ws, es);
-            cell.CellValue = new CellValue(es.Number.ToString());
+            cell.CellValue = new CellValue(es.Number.ToString(CultureInfo.InvariantCulture));
             cell.DataType = new EnumValue<CellValues>(CellValues.Number);
             cell.StyleIndex = InsertFormatItem(ws, stylesheet, es.Format, false, 0);
         }
