@@ -1,7 +1,11 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml.Spreadsheet;
 using OOXMLGenerator.DataStructure;
+using OOXMLGenerator.Generator.Excel;
 using OOXMLGenerator.Utils;
 using Xunit;
 
@@ -58,6 +62,25 @@ namespace OOXMLGenerator.Tests
                 var xml = formats.Select(f => f.OuterXml).ToList();
                 Assert.Equal(xml.Distinct(), xml);
                 Assert.Equal((uint)xml.Count, formats.Count.Value);
+            }
+        }
+
+        [Fact]
+        public void CellsKeepColumnOrderBoldFontsAndDateFormats()
+        {
+            var bold = new ExcelFormat { ApplyFont = true, Font = "Corbel", FontColor = "FF000000", FontSize = 11, FontBold = true };
+            var elements = new List<ExcelElement>
+            {
+                new ExcelString("AA1", "later", bold), new ExcelString("B1", "earlier", bold),
+                new ExcelDateTime("C2", new DateTime(2026, 6, 15), 14, new ExcelFormat())
+            };
+            Stream stream = new OOXmlExcelGenerator().CreatePackage(elements);
+            stream.Position = 0;
+            using (var report = SpreadsheetDocument.Open(stream, false))
+            {
+                Assert.Equal(new[] { "B1", "AA1" }, report.Sheet().Worksheet.Descendants<Row>().First().Elements<Cell>().Select(c => c.CellReference.Value));
+                var format = (CellFormat)report.WorkbookPart.WorkbookStylesPart.Stylesheet.CellFormats.ElementAt((int)report.Cell("C2").StyleIndex.Value);
+                Assert.Equal(14U, format.NumberFormatId.Value);
             }
         }
 

@@ -144,12 +144,11 @@ namespace OOXMLGenerator.Generator.Excel
 
         private UInt32 InsertFormatItem(Worksheet ws, Stylesheet stylesheet, ExcelFormat format, bool applyNumberFormat, uint numberFormatId)
         {
-            // When no font, fill or alignment is applied, the cell keeps style index 0, the
-            // default format. The numberFormatId passed in is then ignored, so a date cell with no
-            // other formatting shows as a plain serial number.
+            // When no font, fill, alignment or number format is applied, the cell keeps style
+            // index 0, the default format.
             uint cellformatPosition = 0;
 
-            if (format.ApplyFont || format.ApplyBackground || format.ApplyAlignment)
+            if (format.ApplyFont || format.ApplyBackground || format.ApplyAlignment || applyNumberFormat)
             {
                 bool found = false;
 
@@ -247,7 +246,7 @@ namespace OOXMLGenerator.Generator.Excel
                 fontNew.Append(c1);
                 fontNew.Append(fname);
                 if (bold)
-                    fontNew.Append(new Bold());
+                    fontNew.Append(new Bold() { Val = true });
                 stylesheet.Fonts.Append(fontNew);
                 stylesheet.Fonts.Count++;
             }
@@ -406,10 +405,8 @@ namespace OOXMLGenerator.Generator.Excel
                 Cell refCell = null;
                 foreach (Cell cell2 in row.Elements<Cell>())
                 {
-                    // This is an ordinal, case-insensitive text comparison, so "B1" sorts after
-                    // "AA1" but "AA1" also sorts after "Z1". The order is right only while every
-                    // cell in the row has the same column length.
-                    if (string.Compare(cell2.CellReference.Value, cellReference, true) > 0)
+                    // Column numbers are compared, not text, so "AA1" sorts after "Z1".
+                    if (ColumnIndex(rx.Match(cell2.CellReference.Value).Result("$1")) > ColumnIndex(columnReference))
                     {
                         refCell = cell2;
                         break;
