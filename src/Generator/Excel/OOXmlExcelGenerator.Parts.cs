@@ -6,81 +6,58 @@ namespace OOXMLGenerator.Generator.Excel
     using DocumentFormat.OpenXml.Drawing.Spreadsheet;
     using DocumentFormat.OpenXml.Packaging;
     using DocumentFormat.OpenXml.Spreadsheet;
-    using OOXMLGenerator.DataStructure;
-    using System.Drawing;
     using System.IO;
-    using System.Dynamic;
     using System.Text.RegularExpressions;
     internal partial class OOXmlExcelGenerator
     {
-        // Methods
         private void GenerateWorksheetPart1Content(WorksheetPart worksheetPart1)
         {
             // Builds the worksheet part for an empty default sheet. The children are appended in
             // the order the SpreadsheetML schema requires (dimension, views, format properties,
             // columns, data, merges, phonetic, margins, header/footer); reordering them can make
             // the sheet fail validation.
-            DocumentFormat.OpenXml.OpenXmlElement[] objArray;
             Worksheet worksheet1 = new Worksheet();
             worksheet1.AddNamespaceDeclaration("r", "http://schemas.openxmlformats.org/officeDocument/2006/relationships");
-            SheetDimension dimension1 = new SheetDimension();
+            SheetDimension sheetDimension1 = new SheetDimension();
             // An empty sheet reports only A1 as its used range.
-            dimension1.Reference = "A1";
-            SheetViews views1 = new SheetViews();
-            SheetView view1 = new SheetView();
-            view1.TabSelected = true;
-            view1.WorkbookViewId = 0;
-            views1.Append(new OpenXmlElement[] { view1 });
-            MergeCells cells1 = new MergeCells();
+            sheetDimension1.Reference = "A1";
+            SheetViews sheetViews1 = new SheetViews();
+            SheetView sheetView1 = new SheetView();
+            sheetView1.TabSelected = true;
+            sheetView1.WorkbookViewId = 0;
+            sheetViews1.Append(sheetView1);
+            MergeCells mergeCells1 = new MergeCells();
             // Zero merges; the merge list is still written, so Count must stay in step with it if
             // merges are added.
-            cells1.Count = 0;
+            mergeCells1.Count = 0;
             Columns columns1 = new Columns();
-            SheetFormatProperties properties1 = new SheetFormatProperties();
+            SheetFormatProperties sheetFormatProperties1 = new SheetFormatProperties();
             // Default row height in points.
-            properties1.DefaultRowHeight = (double)12.75;
-            SheetData data1 = new SheetData();
-            PhoneticProperties properties2 = new PhoneticProperties();
-            properties2.FontId = 0;
-            properties2.Type = PhoneticValues.NoConversion;
-            PageMargins margins1 = new PageMargins();
+            sheetFormatProperties1.DefaultRowHeight = 12.75;
+            SheetData sheetData1 = new SheetData();
+            PhoneticProperties phoneticProperties1 = new PhoneticProperties();
+            phoneticProperties1.FontId = 0;
+            phoneticProperties1.Type = PhoneticValues.NoConversion;
+            PageMargins pageMargins1 = new PageMargins();
             // Margins are in inches: 0.75 left and right, 1 top and bottom, and 0.5 for the header
             // and footer.
-            margins1.Left = 0.75;
-            margins1.Right = 0.75;
-            margins1.Top = 1;
-            margins1.Bottom = 1;
-            margins1.Header = 0.5;
-            margins1.Footer = 0.5;
-            HeaderFooter footer1 = new HeaderFooter();
-            footer1.AlignWithMargins = false;
-            Worksheet sheet1 = worksheet1;
-            objArray = new OpenXmlElement[] { dimension1 };
-            sheet1.Append(objArray);
-            Worksheet sheet2 = worksheet1;
-            objArray = new OpenXmlElement[] { views1 };
-            sheet2.Append(objArray);
-            Worksheet sheet3 = worksheet1;
-            objArray = new OpenXmlElement[] { properties1 };
-            sheet3.Append(objArray);
-            Worksheet sheet4 = worksheet1;
-            objArray = new OpenXmlElement[] { columns1 };
-            sheet4.Append(objArray);
-            Worksheet sheet5 = worksheet1;
-            objArray = new OpenXmlElement[] { data1 };
-            sheet5.Append(objArray);
-            Worksheet sheet6 = worksheet1;
-            objArray = new OpenXmlElement[] { cells1 };
-            sheet6.Append(objArray);
-            Worksheet sheet7 = worksheet1;
-            objArray = new OpenXmlElement[] { properties2 };
-            sheet7.Append(objArray);
-            Worksheet sheet8 = worksheet1;
-            objArray = new OpenXmlElement[] { margins1 };
-            sheet8.Append(objArray);
-            Worksheet sheet9 = worksheet1;
-            objArray = new OpenXmlElement[] { footer1 };
-            sheet9.Append(objArray);
+            pageMargins1.Left = 0.75;
+            pageMargins1.Right = 0.75;
+            pageMargins1.Top = 1;
+            pageMargins1.Bottom = 1;
+            pageMargins1.Header = 0.5;
+            pageMargins1.Footer = 0.5;
+            HeaderFooter headerFooter1 = new HeaderFooter();
+            headerFooter1.AlignWithMargins = false;
+            worksheet1.Append(sheetDimension1);
+            worksheet1.Append(sheetViews1);
+            worksheet1.Append(sheetFormatProperties1);
+            worksheet1.Append(columns1);
+            worksheet1.Append(sheetData1);
+            worksheet1.Append(mergeCells1);
+            worksheet1.Append(phoneticProperties1);
+            worksheet1.Append(pageMargins1);
+            worksheet1.Append(headerFooter1);
             // Attach the tree only after it is complete, so the part is given one finished
             // worksheet.
             worksheetPart1.Worksheet = worksheet1;
@@ -95,8 +72,8 @@ namespace OOXMLGenerator.Generator.Excel
             Workbook workbook1 = new Workbook();
             workbook1.AddNamespaceDeclaration("r", "http://schemas.openxmlformats.org/officeDocument/2006/relationships");
             Sheets sheets1 = new Sheets();
-            sheets1.Append(new OpenXmlElement[] { new Sheet() { Name = "Sheet1", SheetId = (UInt32Value)1U, Id = "rId1" } });
-            workbook1.Append(new OpenXmlElement[] { sheets1 });
+            sheets1.Append(new Sheet() { Name = "Sheet1", SheetId = 1U, Id = "rId1" });
+            workbook1.Append(sheets1);
             workbookPart1.Workbook = workbook1;
 
             WorksheetPart worksheetPart1 = workbookPart1.AddNewPart<WorksheetPart>("rId1");
@@ -105,24 +82,24 @@ namespace OOXMLGenerator.Generator.Excel
             WorkbookStylesPart workbookStylesPart1 = workbookPart1.AddNewPart<WorkbookStylesPart>("rId2");
             Stylesheet stylesheet1 = new Stylesheet();
             // Every list carries its Count, since the Insert*Item methods raise it by hand.
-            DocumentFormat.OpenXml.Spreadsheet.Fonts fonts1 = new DocumentFormat.OpenXml.Spreadsheet.Fonts() { Count = (UInt32Value)1U };
+            DocumentFormat.OpenXml.Spreadsheet.Fonts fonts1 = new DocumentFormat.OpenXml.Spreadsheet.Fonts() { Count = 1U };
             DocumentFormat.OpenXml.Spreadsheet.Font font1 = new DocumentFormat.OpenXml.Spreadsheet.Font();
-            font1.Append(new OpenXmlElement[] { new FontSize() { Val = 10D } });
-            font1.Append(new OpenXmlElement[] { new DocumentFormat.OpenXml.Spreadsheet.Color() { Rgb = "FF000000" } });
-            font1.Append(new OpenXmlElement[] { new FontName() { Val = "Arial" } });
-            fonts1.Append(new OpenXmlElement[] { font1 });
-            Fills fills1 = new Fills() { Count = (UInt32Value)2U };
-            fills1.Append(new OpenXmlElement[] { new DocumentFormat.OpenXml.Spreadsheet.Fill(new DocumentFormat.OpenXml.Spreadsheet.PatternFill() { PatternType = PatternValues.None }) });
-            fills1.Append(new OpenXmlElement[] { new DocumentFormat.OpenXml.Spreadsheet.Fill(new DocumentFormat.OpenXml.Spreadsheet.PatternFill() { PatternType = PatternValues.Gray125 }) });
-            Borders borders1 = new Borders() { Count = (UInt32Value)1U };
-            borders1.Append(new OpenXmlElement[] { new Border(new DocumentFormat.OpenXml.Spreadsheet.LeftBorder(), new DocumentFormat.OpenXml.Spreadsheet.RightBorder(), new DocumentFormat.OpenXml.Spreadsheet.TopBorder(), new DocumentFormat.OpenXml.Spreadsheet.BottomBorder(), new DiagonalBorder()) });
-            CellStyleFormats cellStyleFormats1 = new CellStyleFormats() { Count = (UInt32Value)1U };
-            cellStyleFormats1.Append(new OpenXmlElement[] { new CellFormat() { NumberFormatId = (UInt32Value)0U, FontId = (UInt32Value)0U, FillId = (UInt32Value)0U, BorderId = (UInt32Value)0U } });
-            CellFormats cellFormats1 = new CellFormats() { Count = (UInt32Value)1U };
-            cellFormats1.Append(new OpenXmlElement[] { new CellFormat() { NumberFormatId = (UInt32Value)0U, FontId = (UInt32Value)0U, FillId = (UInt32Value)0U, BorderId = (UInt32Value)0U, FormatId = (UInt32Value)0U } });
-            CellStyles cellStyles1 = new CellStyles() { Count = (UInt32Value)1U };
-            cellStyles1.Append(new OpenXmlElement[] { new CellStyle() { Name = "Normal", FormatId = (UInt32Value)0U, BuiltinId = (UInt32Value)0U } });
-            stylesheet1.Append(new OpenXmlElement[] { fonts1, fills1, borders1, cellStyleFormats1, cellFormats1, cellStyles1 });
+            font1.Append(new FontSize() { Val = 10D });
+            font1.Append(new DocumentFormat.OpenXml.Spreadsheet.Color() { Rgb = "FF000000" });
+            font1.Append(new FontName() { Val = "Arial" });
+            fonts1.Append(font1);
+            Fills fills1 = new Fills() { Count = 2U };
+            fills1.Append(new DocumentFormat.OpenXml.Spreadsheet.Fill(new DocumentFormat.OpenXml.Spreadsheet.PatternFill() { PatternType = PatternValues.None }));
+            fills1.Append(new DocumentFormat.OpenXml.Spreadsheet.Fill(new DocumentFormat.OpenXml.Spreadsheet.PatternFill() { PatternType = PatternValues.Gray125 }));
+            Borders borders1 = new Borders() { Count = 1U };
+            borders1.Append(new Border(new DocumentFormat.OpenXml.Spreadsheet.LeftBorder(), new DocumentFormat.OpenXml.Spreadsheet.RightBorder(), new DocumentFormat.OpenXml.Spreadsheet.TopBorder(), new DocumentFormat.OpenXml.Spreadsheet.BottomBorder(), new DiagonalBorder()));
+            CellStyleFormats cellStyleFormats1 = new CellStyleFormats() { Count = 1U };
+            cellStyleFormats1.Append(new CellFormat() { NumberFormatId = 0U, FontId = 0U, FillId = 0U, BorderId = 0U });
+            CellFormats cellFormats1 = new CellFormats() { Count = 1U };
+            cellFormats1.Append(new CellFormat() { NumberFormatId = 0U, FontId = 0U, FillId = 0U, BorderId = 0U, FormatId = 0U });
+            CellStyles cellStyles1 = new CellStyles() { Count = 1U };
+            cellStyles1.Append(new CellStyle() { Name = "Normal", FormatId = 0U, BuiltinId = 0U });
+            stylesheet1.Append(fonts1, fills1, borders1, cellStyleFormats1, cellFormats1, cellStyles1);
             workbookStylesPart1.Stylesheet = stylesheet1;
         }
 
@@ -145,14 +122,14 @@ namespace OOXMLGenerator.Generator.Excel
         /// </summary>
         private void InsertImage(WorksheetPart worksheetPart, string cell1, string cell2, string cell1c, string cell1r, string cell2c, string cell2r, string imageData, ref uint picid, string name, string description)
         {
-            DrawingsPart imagePart = null;
+            DrawingsPart drawingsPart = null;
             // Reuses the sheet's first drawings part, so all pictures on a sheet share one
             // drawing.
             foreach (var part in worksheetPart.GetPartsOfType<DrawingsPart>())
             {
                 if (part != null)
                 {
-                    imagePart = part;
+                    drawingsPart = part;
                     break;
                 }
 
@@ -160,7 +137,7 @@ namespace OOXMLGenerator.Generator.Excel
             // The first picture on a sheet creates the drawing element and its part under the
             // fixed relationship id rId1. Another part already using rId1 on this worksheet would
             // clash.
-            if (imagePart == null)
+            if (drawingsPart == null)
             {
                 Drawing drawing = new Drawing()
 
@@ -170,22 +147,22 @@ namespace OOXMLGenerator.Generator.Excel
                 // The drawing element is appended after every existing child, including the
                 // header/footer, which fits the schema order only while nothing later in that
                 // order is present.
-                worksheetPart.Worksheet.Append(new OpenXmlElement[] { drawing });
-                imagePart = worksheetPart.AddNewPart<DrawingsPart>("rId1");
+                worksheetPart.Worksheet.Append(drawing);
+                drawingsPart = worksheetPart.AddNewPart<DrawingsPart>("rId1");
 
                 WorksheetDrawing worksheetDrawing1 = new WorksheetDrawing();
                 worksheetDrawing1.AddNamespaceDeclaration("xdr", "http://schemas.openxmlformats.org/drawingml/2006/spreadsheetDrawing");
                 worksheetDrawing1.AddNamespaceDeclaration("a", "http://schemas.openxmlformats.org/drawingml/2006/main");
-                imagePart.WorksheetDrawing = worksheetDrawing1;
+                drawingsPart.WorksheetDrawing = worksheetDrawing1;
             }
             // Generate a random string id
             string id = "G" + Guid.NewGuid().ToString();
             // The anchor's blip embeds this same id, so the image part added next must be
             // registered under it.
-            GenerateDrawingsPart1Content(imagePart, cell1, cell2, cell1c, cell1r, cell2c, cell2r, id, ref picid, name, description);
+            GenerateDrawingsPart1Content(drawingsPart, cell1, cell2, cell1c, cell1r, cell2c, cell2r, id, ref picid, name, description);
             // The content type is always JPEG, whatever the format of the decoded bytes.
-            var imagepart = imagePart.AddNewPart<ImagePart>("image/jpeg", id);
-            GenerateImagePart1Content(imagepart, imageData);
+            var imagePart = drawingsPart.AddNewPart<ImagePart>("image/jpeg", id);
+            GenerateImagePart1Content(imagePart, imageData);
         }
        
         /// <summary>
@@ -216,7 +193,6 @@ namespace OOXMLGenerator.Generator.Excel
         /// </summary>
         private void GenerateDrawingsPart1Content(DrawingsPart drawingsPart1, string cell1, string cell2, string cell1c, string cell1r, string cell2c, string cell2r, string id, ref uint picid, string name, string description)
         {
-            OpenXmlElement[] objArray;
             WorksheetDrawing worksheetDrawing1 = drawingsPart1.WorksheetDrawing;
 
             TwoCellAnchor twoCellAnchor = new TwoCellAnchor() { EditAs = EditAsValues.OneCell };
@@ -241,10 +217,10 @@ namespace OOXMLGenerator.Generator.Excel
             rowId1.Text = row;
             RowOffset rowOffset1 = new RowOffset();
             rowOffset1.Text = cell1r;
-            fromMarker1.Append(new OpenXmlElement[] { columnId1 });
-            fromMarker1.Append(new OpenXmlElement[] { columnOffset1 });
-            fromMarker1.Append(new OpenXmlElement[] { rowId1 });
-            fromMarker1.Append(new OpenXmlElement[] { rowOffset1 });
+            fromMarker1.Append(columnId1);
+            fromMarker1.Append(columnOffset1);
+            fromMarker1.Append(rowId1);
+            fromMarker1.Append(rowOffset1);
 
             DocumentFormat.OpenXml.Drawing.Spreadsheet.ToMarker toMarker1 = new DocumentFormat.OpenXml.Drawing.Spreadsheet.ToMarker();
             ColumnId columnId2 = new ColumnId();
@@ -255,10 +231,10 @@ namespace OOXMLGenerator.Generator.Excel
             rowId2.Text = row2;
             RowOffset rowOffset2 = new RowOffset();
             rowOffset2.Text = cell2r;
-            toMarker1.Append(new OpenXmlElement[] { columnId2 });
-            toMarker1.Append(new OpenXmlElement[] { columnOffset2 });
-            toMarker1.Append(new OpenXmlElement[] { rowId2 });
-            toMarker1.Append(new OpenXmlElement[] { rowOffset2 });
+            toMarker1.Append(columnId2);
+            toMarker1.Append(columnOffset2);
+            toMarker1.Append(rowId2);
+            toMarker1.Append(rowOffset2);
 
             DocumentFormat.OpenXml.Drawing.Spreadsheet.Picture picture1 = new DocumentFormat.OpenXml.Drawing.Spreadsheet.Picture();
 
@@ -270,10 +246,10 @@ namespace OOXMLGenerator.Generator.Excel
 
             DocumentFormat.OpenXml.Drawing.Spreadsheet.NonVisualPictureDrawingProperties nonVisualPictureDrawingProperties1 = new DocumentFormat.OpenXml.Drawing.Spreadsheet.NonVisualPictureDrawingProperties();
             DocumentFormat.OpenXml.Drawing.PictureLocks pictureLocks1 = new DocumentFormat.OpenXml.Drawing.PictureLocks() { NoChangeAspect = true, NoChangeArrowheads = true };
-            nonVisualPictureDrawingProperties1.Append(new OpenXmlElement[] { pictureLocks1 });
+            nonVisualPictureDrawingProperties1.Append(pictureLocks1);
 
-            nonVisualPictureProperties1.Append(new OpenXmlElement[] { nonVisualDrawingProperties1 });
-            nonVisualPictureProperties1.Append(new OpenXmlElement[] { nonVisualPictureDrawingProperties1 });
+            nonVisualPictureProperties1.Append(nonVisualDrawingProperties1);
+            nonVisualPictureProperties1.Append(nonVisualPictureDrawingProperties1);
 
             DocumentFormat.OpenXml.Drawing.Spreadsheet.BlipFill blipFill1 = new DocumentFormat.OpenXml.Drawing.Spreadsheet.BlipFill();
             Blip blip1 = new Blip() { Embed = id, CompressionState = BlipCompressionValues.Print };
@@ -281,11 +257,11 @@ namespace OOXMLGenerator.Generator.Excel
             SourceRectangle sourceRectangle1 = new SourceRectangle();
             Stretch stretch1 = new Stretch();
             FillRectangle fillRectangle1 = new FillRectangle();
-            stretch1.Append(new OpenXmlElement[] { fillRectangle1 });
+            stretch1.Append(fillRectangle1);
 
-            blipFill1.Append(new OpenXmlElement[] { blip1 });
-            blipFill1.Append(new OpenXmlElement[] { sourceRectangle1 });
-            blipFill1.Append(new OpenXmlElement[] { stretch1 });
+            blipFill1.Append(blip1);
+            blipFill1.Append(sourceRectangle1);
+            blipFill1.Append(stretch1);
 
             DocumentFormat.OpenXml.Drawing.Spreadsheet.ShapeProperties shapeProperties1 = new DocumentFormat.OpenXml.Drawing.Spreadsheet.ShapeProperties() { BlackWhiteMode = BlackWhiteModeValues.Auto };
 
@@ -295,31 +271,31 @@ namespace OOXMLGenerator.Generator.Excel
             // where the picture appears.
             DocumentFormat.OpenXml.Drawing.Extents extents1 = new DocumentFormat.OpenXml.Drawing.Extents() { Cx = 7620000L, Cy = 10163175L };
 
-            transform2D.Append(new OpenXmlElement[] { offset1 });
-            transform2D.Append(new OpenXmlElement[] { extents1 });
+            transform2D.Append(offset1);
+            transform2D.Append(extents1);
 
             PresetGeometry presetGeometry1 = new PresetGeometry() { Preset = ShapeTypeValues.Rectangle };
             AdjustValueList adjustValueList1 = new AdjustValueList();
 
-            presetGeometry1.Append(new OpenXmlElement[] { adjustValueList1 });
+            presetGeometry1.Append(adjustValueList1);
             NoFill noFill1 = new NoFill();
 
-            shapeProperties1.Append(new OpenXmlElement[] { transform2D });
-            shapeProperties1.Append(new OpenXmlElement[] { presetGeometry1 });
-            shapeProperties1.Append(new OpenXmlElement[] { noFill1 });
+            shapeProperties1.Append(transform2D);
+            shapeProperties1.Append(presetGeometry1);
+            shapeProperties1.Append(noFill1);
 
-            picture1.Append(new OpenXmlElement[] { nonVisualPictureProperties1 });
-            picture1.Append(new OpenXmlElement[] { blipFill1 });
-            picture1.Append(new OpenXmlElement[] { shapeProperties1 });
+            picture1.Append(nonVisualPictureProperties1);
+            picture1.Append(blipFill1);
+            picture1.Append(shapeProperties1);
 
             ClientData clientData1 = new ClientData();
 
-            twoCellAnchor.Append(new OpenXmlElement[] { fromMarker1 });
-            twoCellAnchor.Append(new OpenXmlElement[] { toMarker1 });
-            twoCellAnchor.Append(new OpenXmlElement[] { picture1 });
-            twoCellAnchor.Append(new OpenXmlElement[] { clientData1 });
+            twoCellAnchor.Append(fromMarker1);
+            twoCellAnchor.Append(toMarker1);
+            twoCellAnchor.Append(picture1);
+            twoCellAnchor.Append(clientData1);
 
-            worksheetDrawing1.Append(new OpenXmlElement[] { twoCellAnchor });
+            worksheetDrawing1.Append(twoCellAnchor);
         }
 
         private void GenerateImagePart1Content(ImagePart imagePart1, string imageData)
