@@ -5,7 +5,7 @@ namespace OOXMLGenerator.Generator.Excel
     /// </summary>
     class ExcelIntNumber : ExcelElement
     {
-        private int av;
+        private int number;
 
         public ExcelIntNumber(string cell, int number)
         {
@@ -23,6 +23,6 @@ namespace OOXMLGenerator.Generator.Excel
             this.Format = format;
         }
 
-        public int Number { get => av; set => av = value; }
+        public int Number { get => number; set => number = value; }
     }
 }

@@ -27,8 +27,6 @@ namespace OOXMLGenerator.Generator.Excel
         /// <param name="format">Formatting of this cell</param>
         public ExcelRealNumber(string cell, double number, ExcelFormat format)
         {
-            // Cell and value only; formatting is left at the base class default unless the
-            // three-argument constructor is used.
             this.Cell = cell;
             this.Number = number;
             this.Format = format;

@@ -124,7 +124,7 @@ namespace OOXMLGenerator.Generator.Excel
         private bool AlignmentSame(ExcelFormat format, CellFormat f)
         {
             bool same = false;
-            if (format.ApplyAlignment == true)
+            if (format.ApplyAlignment)
             {
                 same = f.ApplyAlignment != null && f.ApplyAlignment.Value;
                 // When alignment is applied, the stored format must have ApplyAlignment set and an
@@ -154,8 +154,8 @@ namespace OOXMLGenerator.Generator.Excel
 
                 // Index 0 stands for the workbook's default font and fill when those are not
                 // applied.
-                uint fontId = (uint)(format.ApplyFont == true ? InsertFontItem(stylesheet, format.Font, format.FontColor, format.FontSize, format.FontBold) : 0);
-                uint fillId = (uint)(format.ApplyBackground == true ? InsertFillItem(stylesheet, format.BackgroundColor) : 0);
+                uint fontId = format.ApplyFont ? InsertFontItem(stylesheet, format.Font, format.FontColor, format.FontSize, format.FontBold) : 0;
+                uint fillId = format.ApplyBackground ? InsertFillItem(stylesheet, format.BackgroundColor) : 0;
 
                 // The returned style index is this cell format's position in the list, so the
                 // counter is only advanced for entries that did not match.
@@ -367,7 +367,7 @@ namespace OOXMLGenerator.Generator.Excel
                     var colrefs = es.Format.MergeCellReference.Split(new char[] { ':' });
                     var m1 = rx.Match(colrefs[1]);
                     uint endcol = ColumnIndex(m1.Result("$1"));
-                    for (uint i = ColumnIndex(columnReference) + (uint)1; i <= endcol; i++)
+                    for (uint i = ColumnIndex(columnReference) + 1; i <= endcol; i++)
                         SetColumnWidth(cols, i, es.Format.ColumnWidth);
                 }
             }
@@ -382,7 +382,7 @@ namespace OOXMLGenerator.Generator.Excel
             if (row == null)
             {
                 row = new Row();
-                row.RowIndex = (UInt32)rowNumber;
+                row.RowIndex = rowNumber;
                 sheetData.Append(row);
             }
 
