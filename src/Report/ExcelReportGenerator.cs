@@ -154,9 +154,8 @@ namespace OOXMLGenerator.Report
 
         /// <summary>
         /// Writes the logo row, then one row per attribute: label in A:B, value in C:F, and styled
-        /// blanks in G:I. It returns the first row after the header plus one spacer row. For
-        /// example, starting at row 1 with 9 attributes, the attributes fill rows 2–10 and the
-        /// result is 11.
+        /// blanks in G:I. It returns the first row after the header. For example, starting at row 1
+        /// with 9 attributes, the attributes fill rows 2–10 and the result is 11.
         /// </summary>
         private static int Header(int row, ExcelFormat ft, StructureHeader header, List<ExcelElement> elements)
         {
@@ -165,9 +164,9 @@ namespace OOXMLGenerator.Report
             COMPANY_LOGO_FORMAT.MergeCellReference = String.Format("A{0}:I{0}", row);
             elements.Add(new ExcelString(String.Format("A{0}", row), "Company\nLogo", COMPANY_LOGO_FORMAT));
 
-            ExcelFormat PART_NUMBER_FORMAT = ExcelUtil.FormatHeaderAttributes();
-            PART_NUMBER_FORMAT.MergeCells = true;
-            PART_NUMBER_FORMAT.MergeCellReference = String.Format("A{0}:B{0}", row + 1);
+            ExcelFormat HEADER_ATTRIBUTES_FORMAT = ExcelUtil.FormatHeaderAttributes();
+            HEADER_ATTRIBUTES_FORMAT.MergeCells = true;
+            HEADER_ATTRIBUTES_FORMAT.MergeCellReference = String.Format("A{0}:B{0}", row + 1);
             // The labels have a fixed order and count. Label i goes on row row+i+1, and attribute
             // value i goes on the same row, so the two lists line up only if the attribute
             // dictionary is enumerated in the same order as these labels.
@@ -177,7 +176,7 @@ namespace OOXMLGenerator.Report
             ExcelFormat attributesFormat;
             for (int i = 0, l = names.Count; i < l; i++)
             {
-                attributesFormat = new ExcelFormat(PART_NUMBER_FORMAT);
+                attributesFormat = new ExcelFormat(HEADER_ATTRIBUTES_FORMAT);
                 // Part number and name get a taller row and a larger font. Their values are
                 // enlarged to size 16 below to match.
                 if (names[i].CompareTo(Resources.PartAttribute_PartNumber) == 0 || names[i].CompareTo(Resources.PartAttribute_Name) == 0)
@@ -196,7 +195,7 @@ namespace OOXMLGenerator.Report
                 List<String> keys = header.Attributes.Keys.ToList<string>();
                 for (int i = 0, l = header.Attributes.Count; i < l; i++)
                 {
-                    attributesFormat = new ExcelFormat(PART_NUMBER_FORMAT);
+                    attributesFormat = new ExcelFormat(HEADER_ATTRIBUTES_FORMAT);
                     attributesFormat.FontSize = 12;
                     attributesFormat.HorizAlignment = HorizontalAlignmentValues.Left;
                     attributesFormat.MergeCellReference = String.Format("C{0}:F{0}", row + i + 1);
@@ -233,7 +232,7 @@ namespace OOXMLGenerator.Report
                             elements.Add(new ExcelString(String.Format("C{0}", row + i + 1), header.Attributes[paType.ToString()], attributesFormat));
                             break;
                     }
-                    ExcelFormat grayedFormat = new ExcelFormat(PART_NUMBER_FORMAT);
+                    ExcelFormat grayedFormat = new ExcelFormat(HEADER_ATTRIBUTES_FORMAT);
                     grayedFormat.MergeCells = false;
                     grayedFormat.MergeCellReference = String.Empty;
                     elements.Add(new ExcelString(String.Format("G{0}", row + i + 1), "", grayedFormat));
@@ -258,7 +257,8 @@ namespace OOXMLGenerator.Report
                 elements.Add(image);
             }
 
-            // The +1 leaves one blank row between the header and the first section.
+            // The +1 counts the logo row, so the first section starts right after the last
+            // attribute.
             return (row + header.Attributes.Count + 1);
         }
 
@@ -349,26 +349,26 @@ namespace OOXMLGenerator.Report
                 for (int i = 0; i < table.Columns.Count; i++)
                 {
                     j++;
-                    ExcelFormat hhf = new ExcelFormat(COMMON_BODY_FORMAT);
+                    ExcelFormat cbf = new ExcelFormat(COMMON_BODY_FORMAT);
                     switch ((PartBOM)Enum.Parse(typeof(PartBOM), table.Columns[i].ColumnName, true))
                     {
                         case PartBOM.item_number:
                             columnLetter = ExcelUtil.GetColumnLetter(j);
                             j += 1;
-                            hhf.MergeCells = true;
-                            hhf.MergeCellReference = String.Format(columnLetter + "{0}:" + ExcelUtil.GetColumnLetter(j) + "{0}", row);
-                            hhf.ApplyAlignment = true;
-                            hhf.HorizAlignment = HorizontalAlignmentValues.Left;
-                            elements.Add(new ExcelString(String.Format(columnLetter + "{0}", row), pr[i].ToString(), hhf));
+                            cbf.MergeCells = true;
+                            cbf.MergeCellReference = String.Format(columnLetter + "{0}:" + ExcelUtil.GetColumnLetter(j) + "{0}", row);
+                            cbf.ApplyAlignment = true;
+                            cbf.HorizAlignment = HorizontalAlignmentValues.Left;
+                            elements.Add(new ExcelString(String.Format(columnLetter + "{0}", row), pr[i].ToString(), cbf));
                             break;
                         case PartBOM.name:
                             columnLetter = ExcelUtil.GetColumnLetter(j);
                             j += 3;
-                            hhf.MergeCells = true;
-                            hhf.MergeCellReference = String.Format(columnLetter + "{0}:" + ExcelUtil.GetColumnLetter(j) + "{0}", row);
-                            hhf.ApplyAlignment = true;
-                            hhf.HorizAlignment = HorizontalAlignmentValues.Left;
-                            elements.Add(new ExcelString(String.Format(columnLetter + "{0}", row), pr[i].ToString(), hhf));
+                            cbf.MergeCells = true;
+                            cbf.MergeCellReference = String.Format(columnLetter + "{0}:" + ExcelUtil.GetColumnLetter(j) + "{0}", row);
+                            cbf.ApplyAlignment = true;
+                            cbf.HorizAlignment = HorizontalAlignmentValues.Left;
+                            elements.Add(new ExcelString(String.Format(columnLetter + "{0}", row), pr[i].ToString(), cbf));
                             break;
                         case PartBOM.sort_order:
                             // Null numbers are written as empty text cells, so the row keeps a
@@ -531,23 +531,23 @@ namespace OOXMLGenerator.Report
                 for (int j = 0; j < dt.Columns.Count; j++)
                 {
                     pcr = (PartChangeRequests)Enum.Parse(typeof(PartChangeRequests), dt.Columns[j].ColumnName, true);
-                    ExcelFormat hbf = new ExcelFormat(HEADER_FIELDS_FORMAT);
+                    ExcelFormat hff = new ExcelFormat(HEADER_FIELDS_FORMAT);
                     k++;
                     switch (pcr)
                     {
                         case PartChangeRequests.requested:
                             columnLetter = ExcelUtil.GetColumnLetter(k);
                             k++;
-                            hbf.MergeCells = true;
-                            hbf.MergeCellReference = String.Format(columnLetter + "{0}:" + ExcelUtil.GetColumnLetter(k) + "{0}", row);
-                            elements.Add(new ExcelString(String.Format(columnLetter + "{0}", row), dt.Columns[j].Caption, hbf));
+                            hff.MergeCells = true;
+                            hff.MergeCellReference = String.Format(columnLetter + "{0}:" + ExcelUtil.GetColumnLetter(k) + "{0}", row);
+                            elements.Add(new ExcelString(String.Format(columnLetter + "{0}", row), dt.Columns[j].Caption, hff));
                             break;
                         case PartChangeRequests.description:
                             columnLetter = ExcelUtil.GetColumnLetter(k);
                             k += 3;
-                            hbf.MergeCells = true;
-                            hbf.MergeCellReference = String.Format(columnLetter + "{0}:" + ExcelUtil.GetColumnLetter(k) + "{0}", row);
-                            elements.Add(new ExcelString(String.Format(columnLetter + "{0}", row), dt.Columns[j].Caption, hbf));
+                            hff.MergeCells = true;
+                            hff.MergeCellReference = String.Format(columnLetter + "{0}:" + ExcelUtil.GetColumnLetter(k) + "{0}", row);
+                            elements.Add(new ExcelString(String.Format(columnLetter + "{0}", row), dt.Columns[j].Caption, hff));
                             break;
                         default:
                             elements.Add(new ExcelString(String.Format(ExcelUtil.GetColumnLetter(k) + "{0}", row), dt.Columns[j].Caption, HEADER_FIELDS_FORMAT));
@@ -572,15 +572,15 @@ namespace OOXMLGenerator.Report
             COMMON_BODY_FORMAT.BackgroundColor = "FFCCFFFF";
 
             string columnLetter;
-            PartChangeRequestsDataTable ptdt = (PartChangeRequestsDataTable)sc.Content;
+            PartChangeRequestsDataTable pcrdt = (PartChangeRequestsDataTable)sc.Content;
             PartChangeRequests pcr;
             int j = 0;
-            foreach (PartChangeRequestsRow ptr in ptdt.Rows)
+            foreach (PartChangeRequestsRow pcrr in pcrdt.Rows)
             {
                 j = 0;
-                for (int i = 0; i < ptdt.Columns.Count; i++)
+                for (int i = 0; i < pcrdt.Columns.Count; i++)
                 {
-                    pcr = (PartChangeRequests)Enum.Parse(typeof(PartChangeRequests), ptdt.Columns[i].ColumnName, true);
+                    pcr = (PartChangeRequests)Enum.Parse(typeof(PartChangeRequests), pcrdt.Columns[i].ColumnName, true);
                     ExcelFormat cbf = new ExcelFormat(COMMON_BODY_FORMAT);
                     j++;
                     switch (pcr)
@@ -590,14 +590,14 @@ namespace OOXMLGenerator.Report
                             j += 1;
                             cbf.MergeCells = true;
                             cbf.MergeCellReference = String.Format(columnLetter + "{0}:" + ExcelUtil.GetColumnLetter(j) + "{0}", row);
-                            elements.Add(new ExcelString(String.Format(columnLetter + "{0}", row), ptr[i].ToString(), cbf));
+                            elements.Add(new ExcelString(String.Format(columnLetter + "{0}", row), pcrr[i].ToString(), cbf));
                             break;
                         case PartChangeRequests.description:
                             columnLetter = ExcelUtil.GetColumnLetter(j);
                             j += 3;
                             cbf.MergeCells = true;
                             cbf.MergeCellReference = String.Format(columnLetter + "{0}:" + ExcelUtil.GetColumnLetter(j) + "{0}", row);
-                            elements.Add(new ExcelString(String.Format(columnLetter + "{0}", row), ptr[i].ToString(), cbf));
+                            elements.Add(new ExcelString(String.Format(columnLetter + "{0}", row), pcrr[i].ToString(), cbf));
                             break;
                         // The date is not merged, so only its format is copied to apply left
                         // alignment. A null date becomes an empty cell.
@@ -605,11 +605,11 @@ namespace OOXMLGenerator.Report
                             columnLetter = ExcelUtil.GetColumnLetter(j);
                             cbf.ApplyAlignment = true;
                             cbf.HorizAlignment = HorizontalAlignmentValues.Left;
-                            if (!ptr.IsdateNull()) elements.Add(new ExcelDateTime(String.Format(columnLetter + "{0}", row), ptr.date, 14, cbf));
+                            if (!pcrr.IsdateNull()) elements.Add(new ExcelDateTime(String.Format(columnLetter + "{0}", row), pcrr.date, 14, cbf));
                             else elements.Add(new ExcelString(String.Format(columnLetter + "{0}", row), String.Empty, cbf));
                             break;
                         default:
-                            elements.Add(new ExcelString(String.Format(ExcelUtil.GetColumnLetter(j) + "{0}", row), ptr[i].ToString(), COMMON_BODY_FORMAT));
+                            elements.Add(new ExcelString(String.Format(ExcelUtil.GetColumnLetter(j) + "{0}", row), pcrr[i].ToString(), COMMON_BODY_FORMAT));
                             break;
                     }
                 }
@@ -649,23 +649,23 @@ namespace OOXMLGenerator.Report
                 for (int j = 0; j < dt.Columns.Count; j++)
                 {
                     pech = (PartECOHistory)Enum.Parse(typeof(PartECOHistory), dt.Columns[j].ColumnName, true);
-                    ExcelFormat hbf = new ExcelFormat(HEADER_FIELDS_FORMAT);
+                    ExcelFormat hff = new ExcelFormat(HEADER_FIELDS_FORMAT);
                     k++;
                     switch (pech)
                     {
                         case PartECOHistory.description:
                             columnLetter = ExcelUtil.GetColumnLetter(k);
                             k += 4;
-                            hbf.MergeCells = true;
-                            hbf.MergeCellReference = String.Format(columnLetter + "{0}:" + ExcelUtil.GetColumnLetter(k) + "{0}", row);
-                            elements.Add(new ExcelString(String.Format(columnLetter + "{0}", row), dt.Columns[j].Caption, hbf));
+                            hff.MergeCells = true;
+                            hff.MergeCellReference = String.Format(columnLetter + "{0}:" + ExcelUtil.GetColumnLetter(k) + "{0}", row);
+                            elements.Add(new ExcelString(String.Format(columnLetter + "{0}", row), dt.Columns[j].Caption, hff));
                             break;
                         case PartECOHistory.release_date:
                             columnLetter = ExcelUtil.GetColumnLetter(k);
                             k += 1;
-                            hbf.MergeCells = true;
-                            hbf.MergeCellReference = String.Format(columnLetter + "{0}:" + ExcelUtil.GetColumnLetter(k) + "{0}", row);
-                            elements.Add(new ExcelString(String.Format(columnLetter + "{0}", row), dt.Columns[j].Caption, hbf));
+                            hff.MergeCells = true;
+                            hff.MergeCellReference = String.Format(columnLetter + "{0}:" + ExcelUtil.GetColumnLetter(k) + "{0}", row);
+                            elements.Add(new ExcelString(String.Format(columnLetter + "{0}", row), dt.Columns[j].Caption, hff));
                             break;
                         default:
                             elements.Add(new ExcelString(String.Format(ExcelUtil.GetColumnLetter(k) + "{0}", row), dt.Columns[j].Caption, HEADER_FIELDS_FORMAT));
@@ -690,15 +690,15 @@ namespace OOXMLGenerator.Report
             COMMON_BODY_FORMAT.BackgroundColor = "FFCCFFFF";
 
             string columnLetter;
-            PartECOHistoryDataTable ptdt = (PartECOHistoryDataTable)sc.Content;
+            PartECOHistoryDataTable pechdt = (PartECOHistoryDataTable)sc.Content;
             PartECOHistory pch;
             int j = 0;
-            foreach (PartECOHistoryRow pechr in ptdt.Rows)
+            foreach (PartECOHistoryRow pechr in pechdt.Rows)
             {
                 j = 0;
-                for (int i = 0; i < ptdt.Columns.Count; i++)
+                for (int i = 0; i < pechdt.Columns.Count; i++)
                 {
-                    pch = (PartECOHistory)Enum.Parse(typeof(PartECOHistory), ptdt.Columns[i].ColumnName, true);
+                    pch = (PartECOHistory)Enum.Parse(typeof(PartECOHistory), pechdt.Columns[i].ColumnName, true);
                     ExcelFormat cbf = new ExcelFormat(COMMON_BODY_FORMAT);
                     j++;
                     switch (pch)
