@@ -13,19 +13,19 @@ namespace OOXMLGenerator.DataStructure
         {
             Header = Resources.Header_BillOfMaterials;
             Type = PartContentType.BillOfMaterials;
-            Content = (new PartDataSet.PartBOMDataTable());
+            Content = new PartDataSet.PartBOMDataTable();
         }
 
         public BOMSectionContent(string header)
         {
             Header = header;
             Type = PartContentType.BillOfMaterials;
-            Content = (new PartDataSet.PartBOMDataTable());
+            Content = new PartDataSet.PartBOMDataTable();
         }
 
         public void AddBOMItem(int? sequence, string partNumber, string name, string revision, double? quantity)
         {
-            PartDataSet.PartBOMRow bomItem = (PartDataSet.PartBOMRow)(Content as PartDataSet.PartBOMDataTable).NewPartBOMRow();
+            PartDataSet.PartBOMRow bomItem = (Content as PartDataSet.PartBOMDataTable).NewPartBOMRow();
             // Sequence and quantity are optional; a null leaves that column at the table's
             // default.
             if (sequence != null)

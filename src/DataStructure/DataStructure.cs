@@ -1,7 +1,6 @@
 namespace OOXMLGenerator.DataStructure
 {
     using System.Collections.Generic;
-    using OOXMLGenerator.Generator.Excel;
     using System.Drawing;
 
     /// <summary>

@@ -25,7 +25,7 @@ namespace OOXMLGenerator.DataStructure
 
         public void AddECOHItem(string revision, string title, string status, DateTime? releaseDate)
         {
-            var ecoItem = (PartDataSet.PartECOHistoryRow)(Content as PartDataSet.PartECOHistoryDataTable).NewPartECOHistoryRow();
+            var ecoItem = (Content as PartDataSet.PartECOHistoryDataTable).NewPartECOHistoryRow();
             ecoItem.major_rev = revision;
             ecoItem.description = title;
             ecoItem.state = status;

@@ -59,7 +59,7 @@ namespace OOXMLGenerator.DataStructure
         {
             // sort_order is set only when a sequence is given; otherwise the column keeps the
             // table's default.
-            PartDataSet.PartDocumentsRow docItem = (PartDataSet.PartDocumentsRow)(Content as PartDataSet.PartDocumentsDataTable).NewPartDocumentsRow();
+            PartDataSet.PartDocumentsRow docItem = (Content as PartDataSet.PartDocumentsDataTable).NewPartDocumentsRow();
             if (sequence != null)
                 docItem.sort_order = sequence.Value;
             docItem.related_id = name;

@@ -2,7 +2,6 @@ namespace OOXMLGenerator.DataStructure
 {
     using System.Drawing;
     using System.Collections.Generic;
-    using OOXMLGenerator.Generator.Excel;
 
     /// <summary>
     /// Header data for a report: a logo and name/value attributes.

@@ -180,7 +180,7 @@ namespace OOXMLGenerator.Utils
 
                     for (int i = 0; i < queryBOMItem.getItemCount(); i++)
                     {
-                        var dataRow = bomTable.NewPartBOMRow() as PartDataSet.PartBOMRow;
+                        var dataRow = bomTable.NewPartBOMRow();
 
                         bomItem = queryBOMItem.getItemByIndex(i);
                         partItem = queryBOMItem.getItemByIndex(i).getRelatedItem();
@@ -230,7 +230,7 @@ namespace OOXMLGenerator.Utils
 
                     for (int i = 0; i < queryECOItem.getItemCount(); i++)
                     {
-                        var dataRow = ecoTable.NewPartECOHistoryRow() as PartDataSet.PartECOHistoryRow;
+                        var dataRow = ecoTable.NewPartECOHistoryRow();
 
                         ecoItem = queryECOItem.getItemByIndex(i);
 
@@ -285,7 +285,7 @@ namespace OOXMLGenerator.Utils
 
                         for (int j = 0; j < relatedItems.getItemCount(); j++)
                         {
-                            var dataRow = docsTable.NewPartDocumentsRow() as PartDataSet.PartDocumentsRow;
+                            var dataRow = docsTable.NewPartDocumentsRow();
 
                             relItem = relatedItems.getItemByIndex(j);
 
