@@ -13,27 +13,27 @@ namespace OOXMLGenerator.Utils
         /// </summary>
         internal static string GetColumnLetter(int columnNo)
         {
-            string firstALetter = string.Empty;
+            string firstLetter = string.Empty;
             string secondLetter = string.Empty;
 
-            int firstA = (columnNo - 1) / 26;
+            int group = (columnNo - 1) / 26;
             int col = (columnNo - 1) % 26 + 1;
 
             // The first letter is capped at "I", and past group 9 position 22 the second letter is
             // held at "V", so results never go beyond "IV", column 256.
-            if (firstA > 0 && firstA <= 9)
-                firstALetter = ((char)(65 + firstA - 1)).ToString();
-            else if (firstA > 9)
-                firstALetter = "I";
+            if (group > 0 && group <= 9)
+                firstLetter = ((char)(65 + group - 1)).ToString();
+            else if (group > 9)
+                firstLetter = "I";
 
             if (col == 0)
                 secondLetter = "A";
-            else if (firstA < 9 || ((firstA == 9) && (col < 23)))
+            else if (group < 9 || ((group == 9) && (col < 23)))
                 secondLetter = ((char)(65 + col - 1)).ToString();
             else
                 secondLetter = "V";
 
-            return (firstALetter + secondLetter).Trim();
+            return (firstLetter + secondLetter).Trim();
         }
 
         /// <summary>
